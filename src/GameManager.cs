@@ -1,0 +1,24 @@
+using UnityEngine;
+
+
+public class GameManager : MonoBehaviour
+{
+    public static GameManager instance;
+    public int fragmentsCount = 0;
+    public int fragmentsTarget = 3;
+    public System.Action OnFragmentsCollected;
+
+    private void Awake()
+    {
+        // The last instance to wake overwrites this field; there is no duplicate check.
+        instance = this;
+    }
+
+    public void FragmentPickUp()
+    {
+        fragmentsCount++;
+        // OnFragmentsCollected is not raised here, and the count is not compared to
+        // fragmentsTarget.
+        FragmentsUI.Instance.Refresh(fragmentsCount);
+    }
+}
