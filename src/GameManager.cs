@@ -17,8 +17,11 @@ public class GameManager : MonoBehaviour
     public void FragmentPickUp()
     {
         fragmentsCount++;
-        // OnFragmentsCollected is not raised here, and the count is not compared to
-        // fragmentsTarget.
         FragmentsUI.Instance.Refresh(fragmentsCount);
+        // Raised once, when the count reaches fragmentsTarget.
+        if (fragmentsCount == fragmentsTarget)
+        {
+            OnFragmentsCollected?.Invoke();
+        }
     }
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Pickup item: plays its clip where it stood, counts one fragment with the GameManager, then
 /// deactivates so it cannot be hit or used again.
 /// </summary>
-public class InteractableFragment : MonoBehaviour
+public class InteractableFragment : MonoBehaviour, IInteractable
 {
     [SerializeField]
     private string prompt = "Press E";

@@ -51,6 +51,8 @@ namespace UnityEngine
 
         public Transform root => parent == null ? this : parent.root;
 
+        public int childCount => children.Count;
+
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {
             Vector3 worldPosition = position;
