@@ -146,7 +146,7 @@ public static class Scenes
         Door("LockedDoor", new Vector3(-0.6f, 0f, -2.05f), 0f, true).gameObject.AddComponent<InteractableDoor>();
         GameObject lamp = Place("ToggleLamp", new Vector3(1.5f, 2.8f, 0f));
         lamp.AddComponent<Light>().color = new Color(1f, 0.8f, 0.5f);
-        Fixture("ToggleSwitch", 0f).AddComponent<InteractableToggle>().With("targets", new[] { lamp });
+        Fixture("ToggleSwitch", 1.95f, 0f).AddComponent<InteractableToggle>().With("targets", new[] { lamp });
 
         // Further on: the symbol puzzle (red, green, blue on the right wall) and its door.
         DoorController puzzleDoor = Door("PuzzleDoor", new Vector3(-0.6f, 0f, 20f), 0f, false);
@@ -154,14 +154,15 @@ public static class Scenes
         GameObject puzzleLamp = Place("PuzzleLamp", new Vector3(0f, 2.6f, 19.8f));
         SymbolPuzzle puzzle = puzzleObject.AddComponent<SymbolPuzzle>();
         PuzzleButton[] buttons = new[] { "PuzzleRed", "PuzzleGreen", "PuzzleBlue" }
-            .Select((n, i) => Fixture(n, 14f + 1.2f * i).AddComponent<PuzzleButton>().With("puzzle", puzzle).With("symbolIndex", i))
+            .Select((n, i) => Fixture(n, 1.95f, 15f + 1.2f * i).AddComponent<PuzzleButton>().With("puzzle", puzzle).With("symbolIndex", i))
             .ToArray();
         puzzle.With("buttons", buttons).With("door", puzzleDoor)
             .With("statusLamp", puzzleLamp.AddComponent<Renderer>()).With("statusLight", puzzleLamp.AddComponent<Light>())
             .With("pressClip", Clip("PuzzlePress", 0.3f)).With("errorClip", Clip("PuzzleError", 0.8f)).With("successClip", Clip("PuzzleSolved", 1.5f));
 
-        // The mechanism button and its door, then the event door that the last fragment opens.
-        Fixture("MechanismButton", 24f).AddComponent<MechanismButton>().With("door", Door("MechanismDoor", new Vector3(-0.6f, 0f, 26f), 0f, true));
+        // The mechanism button, on the left wall across from the puzzle, opens the door after it;
+        // the last fragment opens the event door.
+        Fixture("MechanismButton", -1.95f, 15f).AddComponent<MechanismButton>().With("door", Door("MechanismDoor", new Vector3(-0.6f, 0f, 26f), 0f, true));
         DoorController eventDoor = Door("EventDoor", new Vector3(-0.6f, 0f, 30f), 0f, true);
         eventDoor.gameObject.AddComponent<EventDoorOpener>().door = eventDoor;
 
@@ -240,10 +241,10 @@ public static class Scenes
         return go;
     }
 
-    /// <summary>A small fixture on the right wall at eye height.</summary>
-    private static GameObject Fixture(string name, float z)
+    /// <summary>A small fixture on a side wall at eye height.</summary>
+    private static GameObject Fixture(string name, float x, float z)
     {
-        GameObject go = Place(name, new Vector3(1.95f, 1.6f, z));
+        GameObject go = Place(name, new Vector3(x, 1.6f, z));
         go.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.3f, 0.3f);
         return go;
     }
