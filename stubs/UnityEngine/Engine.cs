@@ -90,6 +90,7 @@ namespace UnityEngine
             foreach (Transform t in Tree((obj as Component)?.transform ?? ((GameObject)(Object)obj).transform))
             {
                 objects.Remove(t.gameObject);
+                t.gameObject.asset = true;
             }
             return obj;
         }
@@ -114,7 +115,7 @@ namespace UnityEngine
         /// <summary>Brings a behaviour's lifecycle up to date: Awake once active, then OnEnable or OnDisable.</summary>
         internal static void Sync(Behaviour behaviour)
         {
-            if (behaviour is not MonoBehaviour b || holdBack > 0 || b.destroyed || !objects.Contains(b.gameObject))
+            if (behaviour is not MonoBehaviour b || holdBack > 0 || b.destroyed || b.gameObject.asset)
             {
                 return;
             }

@@ -53,6 +53,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool kept;
+        internal bool asset;
         private bool active = true;
 
         public string tag = "Untagged";

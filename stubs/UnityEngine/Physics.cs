@@ -70,7 +70,7 @@ namespace UnityEngine
         /// <summary>The world box around the collider.</summary>
         public abstract Bounds bounds { get; }
 
-        internal bool InScene => enabled && !destroyed && gameObject.activeInHierarchy && Engine.objects.Contains(gameObject);
+        internal bool InScene => enabled && gameObject.activeInHierarchy;
     }
 
     public class BoxCollider : Collider
@@ -82,20 +82,17 @@ namespace UnityEngine
         {
             get
             {
-                Vector3 half = size * 0.5f;
-                Vector3 lo = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
-                Vector3 hi = -lo;
-                for (int corner = 0; corner < 8; corner++)
-                {
-                    Vector3 local = center + new Vector3((corner & 1) == 0 ? -half.x : half.x, (corner & 2) == 0 ? -half.y : half.y, (corner & 4) == 0 ? -half.z : half.z);
-                    Vector3 world = transform.position + transform.rotation * local;
-                    for (int i = 0; i < 3; i++)
-                    {
-                        lo[i] = Math.Min(lo[i], world[i]);
-                        hi[i] = Math.Max(hi[i], world[i]);
-                    }
-                }
-                return new Bounds((lo + hi) * 0.5f, hi - lo);
+                // The box turned with its transform: each world axis gets the projections of the three
+                // turned half sizes.
+                Quaternion rotation = transform.rotation;
+                Vector3 x = rotation * new Vector3(size.x * 0.5f, 0f, 0f);
+                Vector3 y = rotation * new Vector3(0f, size.y * 0.5f, 0f);
+                Vector3 z = rotation * new Vector3(0f, 0f, size.z * 0.5f);
+                Vector3 extents = new Vector3(
+                    Math.Abs(x.x) + Math.Abs(y.x) + Math.Abs(z.x),
+                    Math.Abs(x.y) + Math.Abs(y.y) + Math.Abs(z.y),
+                    Math.Abs(x.z) + Math.Abs(y.z) + Math.Abs(z.z));
+                return new Bounds(transform.position + rotation * center, extents * 2f);
             }
         }
     }
@@ -128,7 +125,7 @@ namespace UnityEngine
                 Bounds me = bounds;
                 foreach (Bounds other in solids)
                 {
-                    if (!Enumerable.Range(0, 3).Where(i => i != axis).All(i => me.min[i] < other.max[i] - skin && me.max[i] > other.min[i] + skin))
+                    if (!Physics.Overlap(me, other, axis, skin))
                     {
                         continue;
                     }
@@ -157,7 +154,24 @@ namespace UnityEngine
         internal static HashSet<(CharacterController mover, Collider trigger)> touching = new HashSet<(CharacterController, Collider)>();
 
         internal static IEnumerable<Collider> Colliders() =>
-            Engine.objects.ToList().SelectMany(o => o.components).OfType<Collider>().Where(c => c.InScene);
+            Engine.objects.SelectMany(o => o.components).OfType<Collider>().Where(c => c.InScene).ToList();
+
+        /// <summary>Whether two boxes overlap by more than skin on every axis but the one left out.</summary>
+        internal static bool Overlap(Bounds a, Bounds b, int leftOut, float skin)
+        {
+            Vector3 aMin = a.min;
+            Vector3 aMax = a.max;
+            Vector3 bMin = b.min;
+            Vector3 bMax = b.max;
+            for (int i = 0; i < 3; i++)
+            {
+                if (i != leftOut && (aMin[i] >= bMax[i] - skin || aMax[i] <= bMin[i] + skin))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
 
         public static void SyncTransforms()
         {
@@ -228,14 +242,14 @@ namespace UnityEngine
         internal static void UpdateTriggers()
         {
             List<Collider> colliders = Colliders().ToList();
+            List<(Collider, Bounds)> triggers = colliders.Where(c => c.isTrigger).Select(c => (c, c.bounds)).ToList();
             HashSet<(CharacterController, Collider)> now = new HashSet<(CharacterController, Collider)>();
             foreach (CharacterController mover in colliders.OfType<CharacterController>())
             {
-                foreach (Collider trigger in colliders.Where(c => c.isTrigger && c.gameObject != mover.gameObject))
+                Bounds a = mover.bounds;
+                foreach ((Collider trigger, Bounds b) in triggers)
                 {
-                    Bounds a = mover.bounds;
-                    Bounds b = trigger.bounds;
-                    if (Enumerable.Range(0, 3).All(i => a.min[i] < b.max[i] && a.max[i] > b.min[i]))
+                    if (trigger.gameObject != mover.gameObject && Overlap(a, b, -1, 0f))
                     {
                         now.Add((mover, trigger));
                     }
