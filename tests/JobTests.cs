@@ -83,6 +83,9 @@ public class JobTests : GameTest
         Commands.Look(750f, -2000f);
         Assert.Equal(90f, PlayerController.instance.transform.eulerAngles.y, 1);
         Assert.Equal(90f, Object("CameraHolder").transform.localEulerAngles.x, 1);
+        Commands.Key("w", 1f);
+        Assert.Equal(1.6f, PlayerAt.x, 2);
+        Assert.Equal(3f, PlayerAt.z, 2);
 
         Commands.Key("escape");
         Assert.Equal(CursorLockMode.None, Cursor.lockState);

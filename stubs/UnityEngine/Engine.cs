@@ -32,7 +32,7 @@ namespace UnityEngine
             Time.Advance(deltaTime);
             Keyboard.current.Advance();
             Mouse.current.Advance();
-            foreach (MonoBehaviour b in Behaviours().Where(b => b.live && !b.started))
+            foreach (MonoBehaviour b in Behaviours())
             {
                 if (b.live && !b.started)
                 {
@@ -371,16 +371,13 @@ namespace UnityEngine
                     {
                         config = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config");
                     }
-                    dataPath = System.IO.Path.Combine(config, "unity3d", companyName, productName);
+                    dataPath = System.IO.Path.Combine(config, "unity3d", "DefaultCompany", "Game");
                 }
                 System.IO.Directory.CreateDirectory(dataPath);
                 return dataPath;
             }
             set => dataPath = value;
         }
-
-        public static string companyName { get; set; } = "DefaultCompany";
-        public static string productName { get; set; } = "Game";
 
         public static bool CanStreamedLevelBeLoaded(string levelName) => Engine.SceneIndex(levelName) >= 0;
 

@@ -131,8 +131,6 @@ namespace UnityEngine
 
         public bool CompareTag(string value) => gameObject.tag == value;
 
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
-
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
         public T GetComponentInParent<T>()
