@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -16,6 +17,7 @@ public static class Program
         Scenes.Register();
         SceneManager.LoadScene("MainMenu");
         Engine.Frame(0f);
+        Commands.Wait(Commands.FrameTime);
         string line;
         while (Engine.Running && (line = Console.ReadLine()) != null)
         {
@@ -29,7 +31,7 @@ public static class Program
             {
                 Run(words);
             }
-            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is KeyNotFoundException)
             {
                 Console.WriteLine("usage: wait S | key K [S] | look DX DY | point X Y | mouse | click NAME | screen | quit");
             }

@@ -139,6 +139,7 @@ public static class Scenes
         candleB.AddComponent<CandleItem>().With("pickupSound", Clip("CandlePickup", 0.5f));
         candleB.AddComponent<InteractableFragment>().With("pickupClip", Clip("FragmentPickup", 0.5f));
         Pickup("FragmentB", 6.5f).AddComponent<InteractableFragment>().With("pickupClip", Clip("FragmentPickup", 0.5f));
+        Pickup("FragmentC", 7.75f).AddComponent<InteractableFragment>().With("pickupClip", Clip("FragmentPickup", 0.5f));
 
         // Around the start: the door to the monster's room on the left, the locked door behind, the
         // switch and its lamp on the right.

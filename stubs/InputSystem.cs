@@ -6,7 +6,6 @@ namespace UnityEngine.InputSystem
 {
     public enum Key
     {
-        None,
         Space,
         A,
         D,

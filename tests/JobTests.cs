@@ -222,6 +222,28 @@ public class JobTests : GameTest
     }
 
     [Fact]
+    public void AfterAContinueTheFragmentsStandingAloneStillOpenTheEventDoor()
+    {
+        Load("SampleScene");
+        PickAllFragments();
+        Commands.Quit();
+        NewSession();
+        Load("MainMenu");
+        Commands.Click("Continue");
+        Commands.Wait(0.04f);
+        Assert.Null(Object("CandleB"));
+
+        Commands.Look(1500f, 0f);
+        Commands.Key("e");
+        Commands.Look(1500f, 0f);
+        Commands.Key("e");
+        Commands.Key("w", 0.2f);
+        Commands.Key("e");
+        Assert.Equal("3", Find<Text>("Fragments").text);
+        Assert.True(Find<DoorController>("EventDoor").IsOpen);
+    }
+
+    [Fact]
     public void TheMechanismButtonWantsEnoughFragments()
     {
         Load("SampleScene");

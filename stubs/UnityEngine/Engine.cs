@@ -196,7 +196,7 @@ namespace UnityEngine
             }
             List<Component> gone = obj is GameObject go
                 ? Tree(go.transform).SelectMany(t => t.gameObject.components).ToList()
-                : obj is Component c ? new List<Component> { c } : new List<Component>();
+                : new List<Component>();
             foreach (MonoBehaviour b in gone.OfType<MonoBehaviour>().Where(b => b.live))
             {
                 b.live = false;
@@ -216,10 +216,6 @@ namespace UnityEngine
                     objects.Remove(t.gameObject);
                 }
                 root.transform.parent?.children.Remove(root.transform);
-            }
-            else if (obj is Component component)
-            {
-                component.gameObject.components.Remove(component);
             }
         }
 
@@ -298,8 +294,7 @@ namespace UnityEngine
 
         internal static void Keep(Object target)
         {
-            GameObject go = target as GameObject ?? ((Component)target).gameObject;
-            go.transform.root.gameObject.kept = true;
+            ((GameObject)target).transform.root.gameObject.kept = true;
         }
 
         internal static int SceneIndex(string name) => buildList.FindIndex(s => s.name == name);
@@ -387,8 +382,7 @@ namespace UnityEngine
     public enum CursorLockMode
     {
         None,
-        Locked,
-        Confined
+        Locked
     }
 
     public static class Cursor

@@ -10,9 +10,7 @@ namespace UnityEngine
 {
     public enum AudioRolloffMode
     {
-        Logarithmic,
-        Linear,
-        Custom
+        Logarithmic
     }
 
     public class AudioClip : Object
@@ -100,8 +98,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         private readonly MaterialPropertyBlock block = new MaterialPropertyBlock();
-
-        public bool enabled { get; set; } = true;
 
         public void GetPropertyBlock(MaterialPropertyBlock properties) => block.CopyTo(properties);
 

@@ -34,8 +34,6 @@ namespace UnityEngine
 
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
 
-        public override string ToString() => $"{name} ({GetType().Name})";
-
         public static void Destroy(Object obj) => Engine.Destroy(obj);
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Engine.Instantiate(original, parent);
@@ -96,7 +94,7 @@ namespace UnityEngine
             {
                 if (GetComponent(require.type) == null)
                 {
-                    AddComponent(require.type == typeof(Collider) ? typeof(BoxCollider) : require.type);
+                    AddComponent(require.type);
                 }
             }
             Component component = (Component)Activator.CreateInstance(type, true);
@@ -111,8 +109,6 @@ namespace UnityEngine
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => transform.GetComponentInChildren<T>(includeInactive);
-
-        public bool CompareTag(string value) => tag == value;
     }
 
     public class Component : Object
@@ -126,8 +122,6 @@ namespace UnityEngine
             get => gameObject.name;
             set => gameObject.name = value;
         }
-
-        public string tag => gameObject.tag;
 
         public bool CompareTag(string value) => gameObject.tag == value;
 

@@ -8,7 +8,6 @@ namespace UnityEngine
 {
     public enum QueryTriggerInteraction
     {
-        UseGlobal,
         Ignore,
         Collide
     }
@@ -50,7 +49,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public float distance { get; internal set; }
-        public Vector3 point { get; internal set; }
     }
 
     public struct LayerMask
@@ -101,7 +99,7 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
+        public float height { get; } = 2f;
         public bool isGrounded { get; private set; }
 
         public override Bounds bounds =>
@@ -232,7 +230,7 @@ namespace UnityEngine
                 }
                 if (near <= far && near >= 0f && near <= maxDistance)
                 {
-                    hits.Add(new RaycastHit { collider = c, distance = near, point = origin + direction * near });
+                    hits.Add(new RaycastHit { collider = c, distance = near });
                 }
             }
             return hits;

@@ -8,7 +8,6 @@ namespace UnityEngine
 {
     public enum Space
     {
-        World,
         Self
     }
 
@@ -74,15 +73,7 @@ namespace UnityEngine
 
         public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self)
         {
-            Quaternion turn = Quaternion.Euler(xAngle, yAngle, zAngle);
-            if (relativeTo == Space.Self)
-            {
-                localRotation = localRotation * turn;
-            }
-            else
-            {
-                rotation = turn * rotation;
-            }
+            localRotation = localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
         }
 
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();

@@ -8,15 +8,13 @@ namespace UnityEngine
 {
     public enum RenderMode
     {
-        ScreenSpaceOverlay,
-        ScreenSpaceCamera,
-        WorldSpace
+        ScreenSpaceOverlay
     }
 
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
+        public RenderMode renderMode { get; }
+        public Camera worldCamera { get; }
 
         /// <summary>The topmost canvas among this one and its parents.</summary>
         public Canvas rootCanvas
