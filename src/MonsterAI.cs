@@ -250,7 +250,7 @@ public class MonsterAI : MonoBehaviour
         string fromName = currentState != null ? currentState.GetType().Name : "none";
         // Checked before the switch because currentState is overwritten below; only a
         // patrol-to-chase switch growls.
-        bool isT01ChaseStart = currentState == patrol && nextState == chase;
+        bool isChaseStart = currentState == patrol && nextState == chase;
 
         currentState?.StopState();
         currentState = nextState;
@@ -258,7 +258,7 @@ public class MonsterAI : MonoBehaviour
         currentState.StartState();
         SetChasing(currentState == chase);
 
-        if (isT01ChaseStart)
+        if (isChaseStart)
         {
             PlayGrowl();
         }
