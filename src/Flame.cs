@@ -189,20 +189,20 @@ public class Flame : MonoBehaviour
             return;
         }
 
-        GameObject triggered = Instantiate(stagePrefabs[stage], visualRoot);
-        triggered.transform.localPosition = Vector3.zero;
-        triggered.transform.localRotation = Quaternion.identity;
+        GameObject visual = Instantiate(stagePrefabs[stage], visualRoot);
+        visual.transform.localPosition = Vector3.zero;
+        visual.transform.localRotation = Quaternion.identity;
     }
 
     [ContextMenu("Test: Die x1")]
-    private void T1() { Die(); }
+    private void TestDie() { Die(); }
 
     [ContextMenu("Test: Restart")]
-    private void T2() { Restart(); }
+    private void TestRestart() { Restart(); }
 
     [ContextMenu("Test: Set 60 sec")]
-    private void T3() { remaining = 60f; UpdateStage(); }
+    private void TestSet60Seconds() { remaining = 60f; UpdateStage(); }
 
     [ContextMenu("Test: Set 5 sec")]
-    private void T4() { remaining = 5f; UpdateStage(); }
+    private void TestSet5Seconds() { remaining = 5f; UpdateStage(); }
 }
