@@ -9,8 +9,7 @@ public class TriggerZone : MonoBehaviour
     {
         // The collider must have a PlayerController on its own GameObject; one only on a parent
         // does not count.
-        bool condition = other.GetComponent<PlayerController>();
-        if (condition == false)
+        if (!other.GetComponent<PlayerController>())
             return;
 
         ObjectiveManager.instance.TriggerEnter(objectiveId);
